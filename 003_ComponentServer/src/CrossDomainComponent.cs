@@ -39,8 +39,14 @@ namespace ComponentServer
 				// whatever target it arrived with.
 				msg.Properties["__Uri"] = uri;
 
-				// Return message to client
-				return ChannelServices.SyncDispatchMessage(msg);
+				IMethodReturnMessage ret = (IMethodReturnMessage)ChannelServices.SyncDispatchMessage(msg);
+
+				// Return message to client, as a MethodResponse: a ReturnMessage cannot cross
+				// the AppDomain boundary.
+				return new MethodResponse(new Header[] {
+					new Header("__Return", ret.ReturnValue),
+					new Header("__OutArgs", ret.OutArgs),
+					new Header("__fault", ret.Exception) }, (IMethodCallMessage)msg);
 			}
 		}
 
