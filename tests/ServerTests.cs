@@ -1,8 +1,5 @@
 using System;
-using System.Collections;
-using System.Configuration.Install;
 using System.IO;
-using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
@@ -19,25 +16,20 @@ namespace ComponentServer.Tests
 			RemotingServices.Marshal(new Server(), "ComponentServer.rem");
 		}
 
-		// Runs the hooks of the assembly's installer, with the context InstallUtil gives it.
-		private static void Run(string assemblyName, params string[] hooks)
+		// Runs the assembly's installer as InstallUtil does.
+		private static void Run(string assemblyName, bool uninstall)
 		{
-			string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, assemblyName + ".dll");
-			System.Configuration.Install.Installer installer = (System.Configuration.Install.Installer)Activator.CreateInstance(Assembly.LoadFrom(path).GetType("ComponentServer.Installer"));
-			installer.Context = new InstallContext();
-			installer.Context.Parameters["assemblyPath"] = path;
-			foreach (string hook in hooks)
-				typeof(System.Configuration.Install.Installer).GetMethod(hook, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(installer, new object[] { new Hashtable() });
+			InstallUtil.Program.Run(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, assemblyName + ".dll"), uninstall);
 		}
 
 		private static void Install(string assemblyName)
 		{
-			Run(assemblyName, "OnBeforeInstall", "OnAfterInstall");
+			Run(assemblyName, false);
 		}
 
 		private static void Uninstall(string assemblyName)
 		{
-			Run(assemblyName, "OnBeforeUninstall", "OnAfterUninstall");
+			Run(assemblyName, true);
 		}
 
 		private static T Get<T>(string objectUri)
