@@ -92,7 +92,8 @@ namespace ComponentServer
 		{
 			ComponentProxy proxy = (ComponentProxy)proxies[objectUri];
 
-			// Published once a URI; reinstalling puts the new component behind the same proxy.
+			// Mono cannot disconnect a proxy, so a URI is published once; reinstalling puts the new
+			// component behind the same proxy.
 			proxy.Serving = true;
 			if (RemotingServices.GetServerTypeForUri(objectUri) == null)
 				RemotingServices.Marshal((MarshalByRefObject)proxy.GetTransparentProxy(), objectUri);
